@@ -20,7 +20,8 @@ namespace UnityEngine
         public float sqrMagnitude => Dot(this, this);
         public float magnitude => (float)Math.Sqrt(sqrMagnitude);
         public Vector3 normalized => magnitude > 0 ? this * (1 / magnitude) : this;
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) => vector - planeNormal.normalized * Dot(vector, planeNormal.normalized);
+        public static Vector3 Project(Vector3 vector, Vector3 onNormal) => onNormal.normalized * Dot(vector, onNormal.normalized);
+        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) => vector - Project(vector, planeNormal);
         public static Vector3 ClampMagnitude(Vector3 vector, float maxLength) => vector.magnitude > maxLength ? vector.normalized * maxLength : vector;
         public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }

@@ -103,7 +103,7 @@ public class AutoRefuelTests
     }
 
     [Fact]
-    public void FormationStepTargetsAheadOfTheTankerWithCappedOffsetAndSetsTheThrottle()
+    public void FormationStepTargetsAheadOfAndBelowTheTankerWithCappedOffsetAndSetsTheThrottle()
     {
         Host.Tanker("Tanker", port.transform.position + new Vector3(10, 0, 0));
         var flightInfo = VTOLAPI.playersVehicle.GetComponent<VTOLAutoPilot>().flightInfo;
@@ -112,7 +112,7 @@ public class AutoRefuelTests
         OpenPort();
         Assert.True(autoPilot.enabled);
         Assert.Equal(1f, autoPilot.inputLimiter);
-        Assert.Equal(new Vector3(25, 1, 500).ToString(), autoPilot.targetPosition.ToString());
+        Assert.Equal(new Vector3(25, 1 - 72, 500).ToString(), autoPilot.targetPosition.ToString());
         Assert.Equal(0f, throttle.throttle);
 
         flightInfo.airspeed = 0;
