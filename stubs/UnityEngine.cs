@@ -17,8 +17,7 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => a + b * -1;
         public static Vector3 operator *(Vector3 a, float f) => new Vector3(a.x * f, a.y * f, a.z * f);
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-        public float sqrMagnitude => Dot(this, this);
-        public float magnitude => (float)Math.Sqrt(sqrMagnitude);
+        public float magnitude => (float)Math.Sqrt(Dot(this, this));
         public Vector3 normalized => magnitude > 0 ? this * (1 / magnitude) : this;
         public static Vector3 Project(Vector3 vector, Vector3 onNormal) => onNormal.normalized * Dot(vector, onNormal.normalized);
         public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) => vector - Project(vector, planeNormal);
